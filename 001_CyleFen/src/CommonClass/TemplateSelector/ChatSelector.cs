@@ -1,0 +1,71 @@
+using CyleFen.Constants;
+using CyleFen.Models;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace CyleFen.CommonClass.TemplateSelector
+{
+    /// <summary>
+    /// Picks a chat bubble template from Message.TypeInbox.
+    /// </summary>
+    public class ChatSelector : DataTemplateSelector
+    {
+
+        public DataTemplate OutMessage0 { get; set; }
+
+        public DataTemplate OutMessage1 { get; set; }
+
+        public DataTemplate InMessage0 { get; set; }
+
+        public DataTemplate InMessage1 { get; set; }
+        public DataTemplate DateMessage { get; set; }
+
+        protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
+        {
+            if (item == null)
+            {
+                // A null item gets the outgoing unread template.
+                return OutMessage0;
+            }
+
+
+            var tempItem = item as Message;
+
+
+
+            // Throws NullReferenceException if the item is not a Message.
+            if (tempItem.TypeInbox == "date")
+            {
+                return DateMessage;
+            }
+            else
+            {
+                if (((Message)item).TypeInbox == CastomTypeOfMessage.InNotWiewMessage)
+                {
+                    return InMessage0;
+                }
+                else
+                {
+                    if (((Message)item).TypeInbox == CastomTypeOfMessage.InWiewMessage)
+                    {
+                        return InMessage1;
+                    }
+                    else
+                    {
+                        if (((Message)item).TypeInbox == CastomTypeOfMessage.OutNotWiewMessage)
+                        {
+                            return OutMessage0;
+                        }
+                        else
+                        {
+                            // Any type not matched above, including "out1", uses this template.
+                            return OutMessage1;
+                        }
+                    }
+                }
+
+            }
+        }
+
+    }                           
+}

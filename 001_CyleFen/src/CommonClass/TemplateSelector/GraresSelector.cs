@@ -1,0 +1,42 @@
+using CyleFen.Models.Dto.Request;
+using Xamarin.Forms;
+
+namespace CyleFen.CommonClass.TemplateSelector
+{
+    /// <summary>
+    /// Picks a grade row template from IsDuty.
+    /// </summary>
+    public class GraresSelector : DataTemplateSelector
+    {
+
+        /// <summary>
+        /// Дисциплина без задолженности
+        /// </summary>
+        public DataTemplate NotDutyDataTemplate { get; set; }
+
+
+        /// <summary>
+        /// Дисциплина с задолженностью
+        /// </summary>
+        public DataTemplate IsDutyDataTemplate { get; set; }
+            
+       
+
+
+        protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
+        {
+            // Throws if the item is not DisciplineData.
+            if (!((DisciplineData)item).IsDuty)
+            {
+                // Returns IsDutyDataTemplate when IsDuty is false, the opposite of the template
+                // names.
+                return IsDutyDataTemplate;
+            }
+            else
+            {
+
+                return NotDutyDataTemplate;
+            }
+        }
+    }
+}

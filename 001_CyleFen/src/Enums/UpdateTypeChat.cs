@@ -1,0 +1,14 @@
+namespace CyleFen.Enums
+{
+    /// <summary>
+    /// Tells the chat how a refresh was triggered.
+    /// </summary>
+    public enum UpdateTypeChat
+    {
+        Default,
+
+        Update,
+
+        SendMessge,
+    }
+}
