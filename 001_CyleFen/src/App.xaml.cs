@@ -10,6 +10,7 @@ namespace CyleFen
     {
         public App() {
             InitializeComponent();
+            new Xamarin.CommunityToolkit.Initializer.XCTInitCaller().CallInit();
             // Overrides the Dark theme set in App.xaml, so the app runs in Light.
             Current.UserAppTheme = OSAppTheme.Light;
         }

@@ -124,7 +124,7 @@ namespace CyleFen
                     onlyUsers = true,
                     limit = _displayedNumberOfChats
                 }
-            }, AppSettings.UrlApiMobile);
+            }, Url.RequestUrl);
         }
         #endregion
 
@@ -271,7 +271,7 @@ namespace CyleFen
                     Password = SavingData.Password
                 },
                 Method = "new_messages"
-            }, AppSettings.UrlApiMobile);
+            }, Url.RequestUrl);
         }
 
         /// <summary>

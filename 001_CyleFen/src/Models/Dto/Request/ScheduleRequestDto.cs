@@ -1,4 +1,3 @@
-using CyleFen.ViewModel;
 using Newtonsoft.Json;
 
 namespace CyleFen.Models.Dto.Request

@@ -1,5 +1,4 @@
 using Xamarin.CommunityToolkit;
-using Xamarin.CommunityToolkit.Helpers;
 
 namespace Xamarin.CommunityToolkit.Initializer
 {
