@@ -127,7 +127,7 @@ namespace CyleFen
                 },
                 Method = "grades"
             },
-            "https://students.example/api-mobile.php");
+            Url.RequestUrl);
 
             return response;
         }

@@ -96,7 +96,7 @@ namespace CyleFen
 				Uid = teacherId
 			};
 
-			return await OperationWithServer.SendRequest(dataToSend, "https://open.university.example/api-mobile.php");
+			return await OperationWithServer.SendRequest(dataToSend, Url.RequestUrl);
 		}
 		
 		private void CopyEmail(string Email)

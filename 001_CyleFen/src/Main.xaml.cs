@@ -181,7 +181,7 @@ namespace CyleFen
                 },
                 Method = "current_datetime"
             },
-            "https://open.portal.example/api-mobile.php");
+            Url.RequestUrl);
 
             return ckecingCurrentDateAndVersionResult;
         }
@@ -302,7 +302,7 @@ namespace CyleFen
                 },
                 Method = "new_messages"
             },
-            "https://open.portal.example/api-mobile.php");
+            Url.RequestUrl);
 
             return SearchNewMessageResult;
         }

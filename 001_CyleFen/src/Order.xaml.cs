@@ -78,7 +78,7 @@ namespace CyleFen
                     Password = SavingData.Password
                 },
                 Method = "orders"
-            }, "https://portal.example/api-mobile.php");
+            }, Url.RequestUrl);
             return request;
         }
         

@@ -91,7 +91,7 @@ namespace CyleFen
                 }
             };
 
-            return await OperationWithServer.SendRequest(data, "https://api.example/api-mobile.php");
+            return await OperationWithServer.SendRequest(data, Url.RequestUrl);
         }
         //This method: displays a chat with a person on the screen
         //[chatData] - The parameter takes the data of the conversation
@@ -290,7 +290,7 @@ namespace CyleFen
                 }
             };
 
-            return await OperationWithServer.SendRequest(data, "https://api.example/api-mobile.php");
+            return await OperationWithServer.SendRequest(data, Url.RequestUrl);
         }
 
         //UpdateChat=========================================
@@ -380,7 +380,7 @@ namespace CyleFen
                     limit = 2
                 }
             };
-            return await OperationWithServer.SendRequest(data, "https://api.example/api-mobile.php");
+            return await OperationWithServer.SendRequest(data, Url.RequestUrl);
         }
 
         //LoadingMessages=========================================

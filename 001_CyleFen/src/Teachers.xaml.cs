@@ -90,7 +90,7 @@ namespace CyleFen
                 },
                 Method = "teachers"
 
-            }, "https://portal.example/api-mobile.php");
+            }, Constants.Url.RequestUrl);
         }
 
         public async void ChoosingTeacher(object sender, ItemTappedEventArgs e)

@@ -21,7 +21,7 @@ namespace CyleFen.CommonClass
         /// <summary>
         /// Получение ответа от сервера
         /// </summary>
-        public static async Task<string> SendRequest<T>(T data, string url = Url.RequestUrl)
+        public static async Task<string> SendRequest<T>(T data, string url = null)
         {
             //Serilaze to json
             var Json = JsonConvert.SerializeObject(data, Formatting.Indented);
@@ -32,7 +32,7 @@ namespace CyleFen.CommonClass
             // The status code is not checked; an error body is returned like a normal answer.
             var result = await SavingData.Client.PostAsync(
 
-            url, content);
+            url ?? Url.RequestUrl, content);
 
 
             //Return string body as answer from server

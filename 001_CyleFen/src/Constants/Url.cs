@@ -1,3 +1,5 @@
+using System;
+
 namespace CyleFen.Constants
 {
     /// <summary>
@@ -9,20 +11,31 @@ namespace CyleFen.Constants
         /// <summary>
         /// Url основного сервера
         /// </summary>
-        public const string RequestUrl = "https://open.university.example/api-mobile.php";
+        public static readonly string RequestUrl = Server("https://open.university.example/api-mobile.php");
 
 
         /// <summary>
         /// Сервер для получения информации о группах
         /// </summary>
-        public const string RequestSchedule = "https://university.example/wp-admin/admin-ajax.php";
+        public static readonly string RequestSchedule = Server("https://university.example/wp-admin/admin-ajax.php");
 
 
         /// <summary>
         /// Контакты из Url
         /// </summary>
-        public const string UrlContacts = "https://university.example/contacts/";
+        public static readonly string UrlContacts = Server("https://university.example/contacts/");
         
+
+        /// <summary>
+        /// Схема и хост из переменной окружения CYLEFEN_SERVER (например http://127.0.0.1:5080)
+        /// заменяют схему и хост адреса, путь остаётся; без неё адрес не меняется
+        /// </summary>
+        private static string Server(string url)
+        {
+            var server = Environment.GetEnvironmentVariable("CYLEFEN_SERVER");
+            return string.IsNullOrWhiteSpace(server) ? url : server.TrimEnd('/') + new Uri(url).AbsolutePath;
+        }
+
 
         public const string UrlEmail = "support@mobileapp.example";
 

@@ -40,7 +40,7 @@ namespace CyleFen.Service
             {
                 // ConfigureAwait(true) keeps the code after the await on the UI context, which the
                 // ItemsSource and IsVisible assignments need.
-                var output = await SavingData.Client.GetStringAsync("https://university.example/contacts/").ConfigureAwait(true);
+                var output = await SavingData.Client.GetStringAsync(Url.UrlContacts).ConfigureAwait(true);
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(output);
                 var titleHtmlNodes = doc.DocumentNode.Descendants("div").Where(node => node.GetAttributeValue("itemprop", "").Equals("contact")).ToList();

@@ -92,7 +92,7 @@ namespace CyleFen.Service
                     Login = Entry_Login.Text,
                     Password = Entry_Password.Text
                 }
-            }, "https://portal.example/api-mobile.php");
+            }, Url.RequestUrl);
         }
         private void SelectUserType(UserInfoRequestDto data)
         {
