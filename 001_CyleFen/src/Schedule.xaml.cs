@@ -43,7 +43,7 @@ namespace CyleFen
         }
 
         private ScheduleRequestDto _scheduleData;
-        private bool _studentSchedule;
+        private bool _studentSchedule = SavingData.UserType != UserType.Teacher;
 
         private async void SendingDataForGettingSchedule()
         {
