@@ -83,9 +83,7 @@ namespace CyleFen
             // picker entries "1" and "2".
             Picker_grades.Items.Add(gradesDataRequest.GradeList[0].NumberOfSemester + " cеместр");
 
-            // The loop stops one short of the length, so the last element never reaches _data or
-            // the picker.
-            for (int i = 0; i < gradesDataRequest.GradeList.Length - 1; i++)
+            for (int i = 0; i < gradesDataRequest.GradeList.Length; i++)
             {
                 // This field is overwritten in place. The suffix is " [type]", or nothing for
                 // plain "Дисциплина".

@@ -460,9 +460,6 @@ namespace CyleFen
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            // Reset while hidden. The next reload triggered from this instance asks for a limit
-            // based on 0.
-            _numberOfDisplayedMessages = 0;
             _thisPageIsOpen = false;
         }
 

@@ -61,7 +61,7 @@ namespace CyleFen
                 return;
             }
 
-            var count = requestResult.TeacherList.Length - 1;
+            var count = requestResult.TeacherList.Length;
 
             for (int i = 0; i < count; i++)
             {
