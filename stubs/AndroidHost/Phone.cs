@@ -15,6 +15,7 @@ public sealed class Phone : IDisposable
         "tap X | type NAME TEXT | pick NAME N | switch NAME on/off | row N | menu | back | wait S | quit";
 
     readonly Looper _looper = new();
+    readonly int _idle;
     readonly List<AlertArguments> _alerts = new();
     List<(Element Element, string Line)> _items = new();
     readonly List<(ListView List, int Group, int Index, Cell Cell)> _rows = new();
@@ -26,8 +27,10 @@ public sealed class Phone : IDisposable
 
     public bool Closed { get; private set; }
 
-    public Phone(string propertiesPath)
+    /// <summary>Starts the app; after each command it settles once nothing has happened for idle ms.</summary>
+    public Phone(string propertiesPath, int idle = 1000)
     {
+        _idle = idle;
         _looper.AfterWork = SyncScreen;
         _looper.Invoke(() =>
         {
@@ -41,7 +44,7 @@ public sealed class Phone : IDisposable
             App.SendStart();
             return 0;
         });
-        _looper.WaitIdle();
+        _looper.WaitIdle(_idle);
     }
 
     /// <summary>Runs one command as a person would, lets the app settle and returns the screen.</summary>
@@ -64,7 +67,7 @@ public sealed class Phone : IDisposable
         {
             note = _looper.Invoke(() => Execute(verb, rest));
         }
-        _looper.WaitIdle();
+        _looper.WaitIdle(_idle);
         if (Closed)
         {
             Quit();
@@ -333,7 +336,7 @@ public sealed class Phone : IDisposable
     void AddRow(ListView list, int group, int index, Cell cell)
     {
         _rows.Add((list, group, index, cell));
-        var background = (cell as ViewCell)?.View?.BackgroundColor is { IsDefault: false } color ? $"  (background {color.ToHex()})" : "";
+        var background = (cell as ViewCell)?.View?.BackgroundColor is { IsDefault: false, A: > 0 } color ? $"  (background {color.ToHex()})" : "";
         _items.Add((cell, $"{_rows.Count}. {Texts(cell)}{background}"));
     }
 

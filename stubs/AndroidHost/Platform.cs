@@ -2,6 +2,7 @@
 // asks of a platform, Android's main looper, and the file that keeps Application.Properties.
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Diagnostics.Tracing;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -22,6 +23,7 @@ sealed class Looper : SynchronizationContext
     readonly Stopwatch _sinceWork = Stopwatch.StartNew();
     int _busy;
     int _requests;
+    readonly NetworkWatch _network;
 
     public Exception Crash { get; private set; }
 
@@ -34,7 +36,7 @@ sealed class Looper : SynchronizationContext
     {
         _thread = new Thread(Loop) { IsBackground = true, Name = "main" };
         _thread.Start();
-        DiagnosticListener.AllListeners.Subscribe(new NetworkWatch(this));
+        _network = new NetworkWatch(this);
     }
 
     public override void Post(SendOrPostCallback callback, object state) => Enqueue(() => callback(state));
@@ -77,10 +79,10 @@ sealed class Looper : SynchronizationContext
         return result.Task.IsCompleted ? result.Task.GetAwaiter().GetResult() : throw new AppCrashedException(Crash);
     }
 
-    /// <summary>Waits until no work has come and no request has been in flight for a second.</summary>
-    public void WaitIdle()
+    /// <summary>Waits until no work has come and no request has been in flight for a while.</summary>
+    public void WaitIdle(int milliseconds)
     {
-        while (_queue.Count > 0 || _busy > 0 || Volatile.Read(ref _requests) > 0 || _sinceWork.ElapsedMilliseconds < 1000)
+        while (_queue.Count > 0 || _busy > 0 || Volatile.Read(ref _requests) > 0 || _sinceWork.ElapsedMilliseconds < milliseconds)
         {
             if (Crash != null)
             {
@@ -90,7 +92,11 @@ sealed class Looper : SynchronizationContext
         }
     }
 
-    public void Stop() => _queue.CompleteAdding();
+    public void Stop()
+    {
+        _queue.CompleteAdding();
+        _network.Dispose();
+    }
 
     void Loop()
     {
@@ -117,35 +123,35 @@ sealed class Looper : SynchronizationContext
     }
 
     /// <summary>Counts the HTTP requests in flight, so that waiting for an answer is not idleness.</summary>
-    sealed class NetworkWatch(Looper looper) : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+    sealed class NetworkWatch : EventListener
     {
-        public void OnNext(DiagnosticListener listener)
+        readonly Looper _looper;
+
+        public NetworkWatch(Looper looper) => _looper = looper;
+
+        protected override void OnEventSourceCreated(EventSource source)
         {
-            if (listener.Name == "HttpHandlerDiagnosticListener")
+            if (source.Name == "System.Net.Http")
             {
-                listener.Subscribe(this);
+                EnableEvents(source, EventLevel.Informational);
             }
         }
 
-        public void OnNext(KeyValuePair<string, object> e)
+        protected override void OnEventWritten(EventWrittenEventArgs e)
         {
-            if (e.Key == "System.Net.Http.Request")
+            if (_looper == null)
             {
-                Interlocked.Increment(ref looper._requests);
+                return;
             }
-            else if (e.Key == "System.Net.Http.Response")
+            if (e.EventName == "RequestStart")
             {
-                Interlocked.Decrement(ref looper._requests);
-                looper._sinceWork.Restart();
+                Interlocked.Increment(ref _looper._requests);
             }
-        }
-
-        public void OnCompleted()
-        {
-        }
-
-        public void OnError(Exception error)
-        {
+            else if (e.EventName == "RequestStop")
+            {
+                Interlocked.Decrement(ref _looper._requests);
+                _looper._sinceWork.Restart();
+            }
         }
     }
 }
