@@ -88,13 +88,13 @@ public class ChatTests : AppTest
     }
 
     [Fact]
-    public void The_poll_finds_a_message_that_came_while_the_conversation_is_open()
+    public async Task The_poll_finds_a_message_that_came_while_the_conversation_is_open()
     {
         OpenChat("ivanov");
         Run("row 3");
         var answer = new StringContent("{\"method\":\"sendmessage\",\"auth\":{\"login\":\"sokolova\",\"password\":\"sokolova123\"}," +
                                        "\"data\":{\"user\":\"1001\",\"body\":\"Да, приходите в среду.\"}}", Encoding.UTF8);
-        new HttpClient().PostAsync(Environment.GetEnvironmentVariable("CYLEFEN_SERVER") + "/api-mobile.php", answer).Wait();
+        await new HttpClient().PostAsync(Environment.GetEnvironmentVariable("CYLEFEN_SERVER") + "/api-mobile.php", answer);
 
         Assert.Contains("!! Уведомление: У вас новое сообщение! [Ок]", Run("wait 61"));
         Assert.Contains("| Да, приходите в среду.", Run("tap Ок"));
