@@ -166,8 +166,9 @@ public class UniversityServer
     /// </summary>
     string Messages(User me, string other, int limit)
     {
-        var mine = Data.Messages.Where(m => m.From == me.Id || m.To == me.Id)
-            .OrderByDescending(m => m.Datetime, StringComparer.Ordinal).ThenByDescending(m => Data.Messages.IndexOf(m));
+        // Reversed first, so that of two messages sent in the same second the later comes first.
+        var mine = Enumerable.Reverse(Data.Messages).Where(m => m.From == me.Id || m.To == me.Id)
+            .OrderByDescending(m => m.Datetime, StringComparer.Ordinal);
         if (!string.IsNullOrEmpty(other))
         {
             var conversation = mine.Where(m => m.From == other || m.To == other).ToList();
