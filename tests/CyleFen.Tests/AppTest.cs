@@ -74,6 +74,13 @@ public abstract class AppTest : IDisposable
         return Run($"type Entry_Login {login}", $"type Entry_Password {password}", "tap Вход");
     }
 
+    /// <summary>Sign-in of the student whose course has two groups, choosing group 1 (ЭК-11) or 2 (ЭК-12).</summary>
+    protected string SignInWithGroup(int group)
+    {
+        SignIn("smirnova", "smirnova123");
+        return Run("tap Ок", $"pick PikGroup {group}", "tap Продолжить");
+    }
+
     public void Dispose()
     {
         Phone?.Dispose();

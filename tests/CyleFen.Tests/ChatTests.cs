@@ -46,8 +46,8 @@ public class ChatTests : AppTest
         Run("tap Обновить");
         Assert.Contains("[toast] У вас 1 новое сообщение.", Device.ToString());
 
-        SignIn("smirnova", "smirnova123");
-        Run("tap Ок", "pick PikGroup 1", "tap Продолжить", "menu", "tap ЧАТ", "tap Обновить");
+        SignInWithGroup(1);
+        Run("menu", "tap ЧАТ", "tap Обновить");
         Assert.Contains("[toast] Нет новых сообщений", Device.ToString());
     }
 

@@ -49,8 +49,8 @@ public class PagesTests : AppTest
         SignIn("ivanov", "ivanov123");
         Assert.Contains("ЧАТ\n[image ImageNewMessage]", Run("menu"));
 
-        SignIn("smirnova", "smirnova123");
-        Assert.DoesNotContain("[image ImageNewMessage]", Run("tap Ок", "pick PikGroup 1", "tap Продолжить", "menu"));
+        SignInWithGroup(1);
+        Assert.DoesNotContain("[image ImageNewMessage]", Run("menu"));
     }
 
     [Fact]
@@ -80,8 +80,7 @@ public class PagesTests : AppTest
     [Fact]
     public void A_week_without_lessons_says_so()
     {
-        SignIn("smirnova", "smirnova123");
-        Run("tap Ок", "pick PikGroup 1", "tap Продолжить");
+        SignInWithGroup(1);
         const string empty = "Расписание на данный период не загружено.";
 
         Assert.Equal(OddWeek(0), Run("tap Текущая").Contains(empty));
@@ -152,8 +151,8 @@ public class PagesTests : AppTest
     [Fact]
     public void A_student_changes_the_group_in_settings()
     {
-        SignIn("smirnova", "smirnova123");
-        Run("tap Ок", "pick PikGroup 2", "tap Продолжить", "menu");
+        SignInWithGroup(2);
+        Run("menu");
 
         Assert.Contains("Необходимо выбрать группу из списка!", Run("tap НАСТРОЙКИ", "tap Сохранить"));
         Assert.Contains("Ваша выбранная группа была сохранена.", Run("tap Ок", "pick PikGroup 1", "tap Сохранить"));
