@@ -56,12 +56,15 @@ namespace CyleFen
             {
                 string errorMessage = CommonMethods.SendErrorMessage($"{GetType()}.{nameof(ChatDisplayUpdate)}: {ex.Message}");
                 await DisplayAlert("Произошла ошибка", errorMessage, "Ок");
+                DataLoadingIndicator.IsVisible = false;
+                return;
             }
 
             if (String.IsNullOrWhiteSpace(ChatDataResult))
             {
                 string _errorMessage2 = CommonMethods.SendErrorMessage($"{GetType()}.{nameof(ChatDisplayUpdate)}: {nameof(ChatDataResult)} was empty");
                 await DisplayAlert("Произошла ошибка", _errorMessage2, "Ок");
+                DataLoadingIndicator.IsVisible = false;
                 return;
             }
 
@@ -230,6 +233,7 @@ namespace CyleFen
             {
                 string errorMessage = CommonMethods.SendErrorMessage($"{GetType()}.{nameof(SearchNewMessages)}: {ex.Message}");
                 await DisplayAlert("Произошла ошибка", errorMessage, "Ок");
+                return;
             }
 
             if (String.IsNullOrWhiteSpace(newMessageResult))

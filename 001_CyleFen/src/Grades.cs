@@ -25,11 +25,9 @@ namespace CyleFen
         public Grades()
         {
             InitializeComponent();
-            // This async void call returns at its first await. The indicator below is therefore
-            // hidden before the grades arrive, and any exception after that await is not caught
-            // here.
+            // This async void call returns at its first await, and hides the indicator once the
+            // grades are shown or an error is.
             LoadingDataGrades();
-            DataLoadingIndicator.IsVisible = false;
         }
 
         private async void LoadingDataGrades()
@@ -44,14 +42,16 @@ namespace CyleFen
             {
                 var error = CommonMethods.SendErrorMessage($"{GetType()}.{nameof(LoadingDataGrades)}: {ex.Message}");
                 await DisplayAlert("Произошла ошибка", error, "Ок");
+                DataLoadingIndicator.IsVisible = false;
+
+                return;
             }
 
-            // This branch also runs after the catch above has already shown an alert, because
-            // gradesData stays null in that case. A failed request can therefore raise two alerts.
             if (string.IsNullOrWhiteSpace(gradesData))
             {
                 var error = CommonMethods.SendErrorMessage($"{GetType()}.{nameof(LoadingDataGrades)}: {nameof(gradesData)} was empty");
                 await DisplayAlert("Произошла ошибка", error, "Ок");
+                DataLoadingIndicator.IsVisible = false;
 
                 return;
             }
@@ -63,6 +63,14 @@ namespace CyleFen
             if (gradesDataRequest.Access == "false")
             {
                 await DisplayAlert("Ошибка входа", "Вы ввели неправильные входные данные. Пожалуйста, проверьте логин и пароль.", "Ок");
+                DataLoadingIndicator.IsVisible = false;
+
+                return;
+            }
+
+            // A student with no grades yet gets an empty list and picker.
+            if (gradesDataRequest.GradeList.Length == 0)
+            {
                 DataLoadingIndicator.IsVisible = false;
 
                 return;
@@ -112,6 +120,7 @@ namespace CyleFen
             }
 
             DataOpen.ItemsSource = _data;
+            DataLoadingIndicator.IsVisible = false;
         }
 
         private async Task<string> SendRequest_LoadingDataGrades()

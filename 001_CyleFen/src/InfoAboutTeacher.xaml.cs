@@ -23,8 +23,7 @@ namespace CyleFen
 		{
 			InitializeComponent();		
 			// This async void call returns at its first await, so the constructor finishes before
-			// any data arrives; exceptions thrown after the catch block are not observed by the
-			// caller.
+			// any data arrives; it shows its own errors.
 			GetInformationAboutTeacher(idTeacher);
 			// Runs while email.Text is still unset, so the tap handler relies on teacherEmail
 			// being filled later; until then it copies the captured initial text.
@@ -44,39 +43,53 @@ namespace CyleFen
 
 				var errMess = CommonMethods.SendErrorMessage($"{this.GetType()}.{nameof(GetInformationAboutTeacher)}: {ex.Message}");
 				await DisplayAlert("Произошла ошибка", errMess, "Ок");
+				IsLoading.IsVisible = false;
+				return;
 			}
 
-			// Reached after a caught exception too, since teacherDataResult stays empty, so a
-			// failed request shows two alerts.
 			if(string.IsNullOrWhiteSpace(teacherDataResult))
 			{
 				var errMess = CommonMethods.SendErrorMessage($"{this.GetType()}.{nameof(GetInformationAboutTeacher)}: {nameof(teacherDataResult)} was empty");
 				await DisplayAlert("Произошла ошибка", errMess, "Ок");
+				IsLoading.IsVisible = false;
 				return;
 			}
 
-			var infoAboutUserFromJson = JsonConvert.DeserializeObject<TeacherInfoRequestDto>(teacherDataResult);
-
-			// Access is compared as the string "false", not a boolean; on this path and the early
-			// returns above the spinner stays visible.
-			if (infoAboutUserFromJson.Access == "false")
+			// A reply that is not teacher JSON, or lacks the teacher or the employments, is reported
+			// like a failed request.
+			try
 			{
-				await DisplayAlert("Ошибка входа", "Вы ввели неправильные входные данные. Пожалуйста, проверьте логин и пароль.", "Ок");
+				var infoAboutUserFromJson = JsonConvert.DeserializeObject<TeacherInfoRequestDto>(teacherDataResult);
+
+				// Access is compared as the string "false", not a boolean.
+				if (infoAboutUserFromJson.Access == "false")
+				{
+					await DisplayAlert("Ошибка входа", "Вы ввели неправильные входные данные. Пожалуйста, проверьте логин и пароль.", "Ок");
+					IsLoading.IsVisible = false;
+					return;
+				}
+
+				TitlePage.Text = infoAboutUserFromJson.Teacher.Name;
+				if(string.IsNullOrWhiteSpace(infoAboutUserFromJson.Teacher.Email))
+				{
+					email.IsVisible= false;
+				}
+				else
+				{
+					email.Text = $"Почта: {infoAboutUserFromJson.Teacher.Email}";
+					teacherEmail = infoAboutUserFromJson.Teacher.Email;
+				}
+
+				DisciplineList.ItemsSource = infoAboutUserFromJson.Teacher.Employments.ToList();
+			}
+			catch (Exception ex)
+			{
+				var errMess = CommonMethods.SendErrorMessage($"{this.GetType()}.{nameof(GetInformationAboutTeacher)}: {ex.Message}");
+				await DisplayAlert("Произошла ошибка", errMess, "Ок");
+				IsLoading.IsVisible = false;
 				return;
 			}
 
-			TitlePage.Text = infoAboutUserFromJson.Teacher.Name;
-			if(string.IsNullOrWhiteSpace(infoAboutUserFromJson.Teacher.Email))
-			{
-				email.IsVisible= false;
-			}
-			else
-			{
-				email.Text = $"Почта: {infoAboutUserFromJson.Teacher.Email}";
-				teacherEmail = infoAboutUserFromJson.Teacher.Email;
-			}
-
-			DisciplineList.ItemsSource = infoAboutUserFromJson.Teacher.Employments.ToList();
 			// The overlay covers the list in the same Grid cell, so it must be hidden for the page
 			// to be usable.
 			IsLoading.IsVisible = false;

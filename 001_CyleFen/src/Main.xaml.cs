@@ -6,6 +6,7 @@ using CyleFen.Models.Dto.Response;
 using CyleFen.Service;
 using Newtonsoft.Json;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -141,6 +142,7 @@ namespace CyleFen
                 // If the request fails, the user is taken to the update page, as happens when a
                 // newer version is found.
                 GotoUpdateProgrammMenu();
+                return;
             }
 
             if (string.IsNullOrWhiteSpace(currentDataResult))
@@ -190,7 +192,8 @@ namespace CyleFen
         /// Compares dot-separated parts from left to right as whole numbers, so "10" counts as more
         /// than "8". The first part that differs decides the result. Examples against 1.0.8:
         /// "1.0.10" gives true at the third part, "1.1.0" gives true at the second, "0.9.9" gives
-        /// false at the first, and "1.0.8" reaches the end and gives false.
+        /// false at the first, and "1.0.8" reaches the end and gives false. A part that the app's
+        /// version lacks counts as 0, so "1.0.8.1" gives true at the fourth.
         /// </summary>
         private static bool EqualsVersionApp(string versionFromServer)
         {
@@ -202,12 +205,12 @@ namespace CyleFen
             {
                 // Each part is parsed again for each comparison. A part that is not a number makes
                 // Convert.ToInt32 throw.
-                if (Convert.ToInt32(versionNumbersWithDotFromServer[i]) > Convert.ToInt32(versionNumbersWithDotFromApp[i]))
+                if (Convert.ToInt32(versionNumbersWithDotFromServer[i]) > Convert.ToInt32(versionNumbersWithDotFromApp.ElementAtOrDefault(i)))
                 {
                     return true;
                 }
 
-                if (Convert.ToInt32(versionNumbersWithDotFromServer[i]) < Convert.ToInt32(versionNumbersWithDotFromApp[i]))
+                if (Convert.ToInt32(versionNumbersWithDotFromServer[i]) < Convert.ToInt32(versionNumbersWithDotFromApp.ElementAtOrDefault(i)))
                 {
                     return false;
                 }

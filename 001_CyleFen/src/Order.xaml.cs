@@ -36,14 +36,15 @@ namespace CyleFen
             {
                 var errorDto = CommonMethods.SendErrorMessage($"{GetType()}.{nameof(UploadingOrders)}: {ex.Message}");
                 await DisplayAlert($"Произошла ошибка", $"{errorDto}", "Ок");
+                DataLoadingIndicator.IsVisible = false;
+                return;
             }
 
-            // Reached after a caught exception too, because the catch leaves ordersResult empty,
-            // so the user sees two alerts.
             if (string.IsNullOrWhiteSpace(ordersResult))
             {
                 var errorDto = CommonMethods.SendErrorMessage($"{GetType()}.{nameof(UploadingOrders)}: {nameof(ordersResult)} was empty");
                 await DisplayAlert($"Произошла ошибка", $"{errorDto}", "Ок");
+                DataLoadingIndicator.IsVisible = false;
                 return;
             }
             var request = JsonConvert.DeserializeObject<OrderRequestDto>(ordersResult);
@@ -53,6 +54,7 @@ namespace CyleFen
             {
                 await DisplayAlert($"Ошибка входа", "Вы ввели неправильные входные данные. " +
                     "Пожалуйста, проверьте логин и пароль.", "Ок" );
+                DataLoadingIndicator.IsVisible = false;
                 return;
             }
             var requestList = request.OrderList.Select(order => new Models.Order
@@ -64,8 +66,6 @@ namespace CyleFen
                 DateEnd = DateFormatting(order.DateEnd)
             }).ToList();
             DataOpen.ItemsSource = requestList;
-            // Only the success path reaches this line; after the alerts above, or a failed login,
-            // the spinner's white StackLayout stays visible over the list.
             DataLoadingIndicator.IsVisible = false;
         }
         private async Task<string> SendRequest_UploadingOrders()

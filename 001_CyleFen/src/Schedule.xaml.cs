@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
 using CyleFen.CommonClass;
 using CyleFen.Constants;
 using CyleFen.Enums;
@@ -33,8 +34,8 @@ namespace CyleFen
             }
             else
             {
-                SendingDataForGettingSchedule();
-                // SendingDataForGettingSchedule is async void and returns at its first await, so
+                _ = SendingDataForGettingSchedule();
+                // SendingDataForGettingSchedule is not awaited and returns at its first await, so
                 // this hides the overlay before the request finishes; CurrentWeek then shows and
                 // hides it again once data arrives.
                 DataLoadingIndicator.IsVisible = false;
@@ -45,7 +46,7 @@ namespace CyleFen
         private ScheduleRequestDto _scheduleData;
         private bool _studentSchedule = SavingData.UserType != UserType.Teacher;
 
-        private async void SendingDataForGettingSchedule()
+        private async Task SendingDataForGettingSchedule()
         {
             var scheduleDataResult = string.Empty;
             var dictionarySchedule = CreateDictionaryForGetSchedule();
@@ -74,8 +75,9 @@ namespace CyleFen
 
         private void GetDataSchedule(DataWeek dataMyshcedule)
         {
-            // An empty week clears the list and shows the footer message in its place.
-            if (dataMyshcedule.data.Length == 0)
+            // A week that never loaded, or an empty one, clears the list and shows the footer
+            // message in its place.
+            if (dataMyshcedule == null || dataMyshcedule.data.Length == 0)
             {
                 NoData.IsVisible = true; 
                 OVER.ItemsSource = null;
@@ -115,7 +117,7 @@ namespace CyleFen
                 
                 // Notes are appended to the subject only when they are not empty and were not
                 // already shown as the place.
-                if (elem.notes != "" && elem.place != elem.notes && elem.notes != "")
+                if (elem.notes != null && elem.place != elem.notes && elem.notes != "")
                 {
                     scheduleInfo.discipline = scheduleInfo.discipline + " (" + elem.notes + ")";
                 }
@@ -182,17 +184,19 @@ namespace CyleFen
                 IconImageSource = "ic_update_button.png"
             };
 
-            refreshButton.Clicked += (s, e) =>
+            refreshButton.Clicked += async (s, e) =>
             {
                 // The cache key is removed before the request so that a failed request leaves no
                 // stale copy behind for the next visit.
                 Application.Current.Properties.Remove("ScheduleData");
                 
-                SendingDataForGettingSchedule();
+                await SendingDataForGettingSchedule();
                 
-                // The toast is shown as soon as the request starts, not after it completes,
-                // because SendingDataForGettingSchedule is not awaited.
-                this.DisplayToastAsync("Расписание было обновлено.", 3000);
+                // Only a request that got an answer puts the cache key back.
+                if (Application.Current.Properties.ContainsKey("ScheduleData"))
+                {
+                    await this.DisplayToastAsync("Расписание было обновлено.", 3000);
+                }
             };
             
             ToolbarItems.Add(refreshButton);
@@ -200,13 +204,13 @@ namespace CyleFen
 
         /// <summary>
         /// Each week button redraws from _scheduleData, which holds the previous, current and next
-        /// weeks, so switching weeks needs no request.
+        /// weeks, so switching weeks needs no request. Until a schedule has loaded it is null.
         /// </summary>
         private void PreviousWeek(object sender, EventArgs e)
         {
             DataLoadingIndicator.IsVisible = true;
             
-            GetDataSchedule(_scheduleData.Previous);
+            GetDataSchedule(_scheduleData?.Previous);
             
             DataLoadingIndicator.IsVisible = false;
         }
@@ -215,7 +219,7 @@ namespace CyleFen
         {
             DataLoadingIndicator.IsVisible = true;
             
-            GetDataSchedule(_scheduleData.Current);
+            GetDataSchedule(_scheduleData?.Current);
             
             DataLoadingIndicator.IsVisible = false;
         }
@@ -224,7 +228,7 @@ namespace CyleFen
         {
             DataLoadingIndicator.IsVisible = true;
             
-            GetDataSchedule(_scheduleData.Next);
+            GetDataSchedule(_scheduleData?.Next);
             
             DataLoadingIndicator.IsVisible = false;
         }

@@ -23,6 +23,7 @@ namespace CyleFen
         private string _lastDateOfMessage;
         private int _numberOfDisplayedMessages = 10;
         private bool _thisPageIsOpen;
+        private int _numberOfPollingLoops;
 
 
         //=============================   Constructor =============================
@@ -58,10 +59,9 @@ namespace CyleFen
                 // a chat that did not open.
                 Button_AdditionalInformation.IsVisible = false;
                 await DisplayAlert("Произошла ошибка", errorMessage, "Ок");
+                return;
             }
 
-            // A thrown request also ends here, because the result stays empty. The alert and
-            // logging then run a second time for the same failure.
             if (string.IsNullOrWhiteSpace(messagesDataResult))
             {
                 var errorMessage = CommonMethods.SendErrorMessage(
@@ -149,6 +149,9 @@ namespace CyleFen
         private void GenerateChatModel(MessageListRequestDto dataChat)
         {
             var oldDate = "";
+            // The answer holds the whole conversation shown, so the model is rebuilt from it
+            // alone, even when two reloads overlap.
+            _chatData.Clear();
             // Index 0 is the newest message, since the loop below walks backwards to build the
             // list oldest first. It is captured before trimming, so it keeps its seconds and
             // matches the raw value the polling loop compares against.
@@ -232,7 +235,9 @@ namespace CyleFen
                 var errorMessage =
                     CommonMethods.SendErrorMessage($"{GetType()}.{nameof(SendingMessageByUser)} : {er.Message}");
 
+                DataLoadingIndicator.IsVisible = false;
                 await DisplayAlert("Произошла ошибка", errorMessage, "Ок");
+                return;
             }
 
             if (string.IsNullOrWhiteSpace(sendMessageResult))
@@ -298,11 +303,18 @@ namespace CyleFen
         private async void LoopNewMessage()
         {
             var chatData = string.Empty;
+            // Each appearance of the page starts a loop of its own; an older one ends after its
+            // wait instead of polling beside the new one.
+            var numberOfThisLoop = ++_numberOfPollingLoops;
             while (_thisPageIsOpen)
             {
                 // The flag is only checked after each one-minute wait, so one more request can run
                 // after the page disappears.
                 await Task.Delay(60000);
+                if (numberOfThisLoop != _numberOfPollingLoops)
+                {
+                    return;
+                }
 
                 // Taken before the request, so an empty chat counts as "first message" however the
                 // request turns out.
@@ -317,6 +329,8 @@ namespace CyleFen
                         $"{GetType()}.{nameof(LoopNewMessage)}: {er.Message}");
 
                     await DisplayAlert("Произошла ошибка", errorMessage, "Ок");
+                    // A failed poll ends the loop, as an empty reply does.
+                    return;
                 }
 
                 if (string.IsNullOrWhiteSpace(chatData))
@@ -346,9 +360,9 @@ namespace CyleFen
 
                     _chatData.Clear();
                     // Update refreshes without scrolling, and the upload button follows the
-                    // full-page rule.
+                    // full-page rule. Polling goes on for the messages after this one.
                     LoadingDialog(UpdateTypeChat.Update);
-                    return;
+                    continue;
                 }
 
                 // Only one message is fetched, with limit 2 in SendRequest_LoopNewMessage. A
@@ -453,8 +467,8 @@ namespace CyleFen
         {
             base.OnAppearing();
             _thisPageIsOpen = true;
-            // Starts a new polling loop each time the page appears. The previous loop ends only
-            // once it sees the flag false after its delay.
+            // Starts a new polling loop each time the page appears. The previous loop ends after
+            // its delay.
             LoopNewMessage();
         }
         protected override void OnDisappearing()

@@ -72,9 +72,19 @@ namespace CyleFen
 
             // The server returns a bare JSON array; wrapping it as the value of "Groups" lets it
             // deserialize into StudentGroupRequestDto's Groups property, e.g. [{...},{...}]
-            // becomes {"Groups":[{...},{...}]}.
+            // becomes {"Groups":[{...},{...}]}. A body that is not such an array is reported like
+            // a failed request.
             string finalString = "{\"Groups\":" + dataGroupsResult + "}";
-            _dataStundetGroups = JsonConvert.DeserializeObject<StudentGroupRequestDto>(finalString);
+            try {
+                _dataStundetGroups = JsonConvert.DeserializeObject<StudentGroupRequestDto>(finalString);
+            }
+            catch (Exception e) {
+                CommonMethods.SendErrorMessage(
+                    $"{GetType()}.{nameof(GetGroupsStudents)}: {e.Message}");
+
+                await DisplayAlert("Произошла ошибка", "Не удалось получить доступные группы обучения.", "Ок");
+                return;
+            }
 
             // The picker, save button and divider stay hidden unless there are at least two
             // groups, so with a single group there is nothing to choose and nothing is shown.
@@ -125,6 +135,14 @@ namespace CyleFen
                         SavingData.StudentGroupNumber = arrayItem.Id;
                     }
                 }
+
+                // A saved sign-in keeps the new group for the next start, and the cached schedule
+                // of the old group goes.
+                if (Application.Current.Properties.ContainsKey("Group"))
+                {
+                    Application.Current.Properties["Group"] = SavingData.StudentGroupNumber;
+                }
+                Application.Current.Properties.Remove("ScheduleData");
 
                 await DisplayAlert("Уведомление", "Ваша выбранная группа была сохранена.", "Ок");
             }

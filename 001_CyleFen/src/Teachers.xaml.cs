@@ -38,16 +38,15 @@ namespace CyleFen
             {
                 var errorMessage = CommonMethods.SendErrorMessage($"{this.GetType()}.{nameof(GetTeacherList)}: {ex.Message}");
                 await this.DisplayAlert("Произошла ошибка", errorMessage, "Ок");
+                IsLoading.IsVisible = false;
+                return;
             }
 
-            // A caught exception leaves the result empty, so this check also runs and shows a
-            // second alert after the first one.
             if (string.IsNullOrWhiteSpace(teacherDataResult))
             {
                 var errorMessage = CommonMethods.SendErrorMessage($"{this.GetType()}.{nameof(GetTeacherList)}: {nameof(teacherDataResult)} was empty");
                 await this.DisplayAlert("Произошла ошибка", errorMessage, "Ок");
-                // On this return and the refused-credentials one, the loading overlay stays
-                // visible over the list.
+                IsLoading.IsVisible = false;
                 return;
             }
 
@@ -58,6 +57,7 @@ namespace CyleFen
             if (requestResult.Access == "false")
             {
                 await this.DisplayAlert("Ошибка входа", "Вы ввели неправильные входные данные. Пожалуйста, проверьте логин и пароль.", "Ок");
+                IsLoading.IsVisible = false;
                 return;
             }
 

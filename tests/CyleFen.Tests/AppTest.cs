@@ -74,6 +74,9 @@ public abstract class AppTest : IDisposable
         return Run($"type Entry_Login {login}", $"type Entry_Password {password}", "tap Вход");
     }
 
+    /// <summary>The server goes down, as if it could not be reached.</summary>
+    protected void StopServer() => _web.StopAsync().GetAwaiter().GetResult();
+
     /// <summary>Sign-in of the student whose course has two groups, choosing group 1 (ЭК-11) or 2 (ЭК-12).</summary>
     protected string SignInWithGroup(int group)
     {

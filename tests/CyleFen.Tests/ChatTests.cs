@@ -1,4 +1,5 @@
-using System.Text;
+using System.Globalization;
+using CyleFen.Server;
 using Xunit;
 
 namespace CyleFen.Tests;
@@ -88,15 +89,24 @@ public class ChatTests : AppTest
     }
 
     [Fact]
-    public async Task The_poll_finds_a_message_that_came_while_the_conversation_is_open()
+    public void The_poll_finds_each_message_that_comes_while_the_conversation_is_open()
     {
-        OpenChat("ivanov");
-        Run("row 3");
-        var answer = new StringContent("{\"method\":\"sendmessage\",\"auth\":{\"login\":\"sokolova\",\"password\":\"sokolova123\"}," +
-                                       "\"data\":{\"user\":\"1001\",\"body\":\"Да, приходите в среду.\"}}", Encoding.UTF8);
-        await new HttpClient().PostAsync(Environment.GetEnvironmentVariable("CYLEFEN_SERVER") + "/api-mobile.php", answer);
+        SignIn("ivanov", "ivanov123");
+        Run("menu", "tap ПРЕПОДАВАТЕЛИ", "row 3", "tap Дополнительная информация", "back");
 
+        void Receive(string body) => Server.Data.Messages.Add(new Message
+        {
+            From = "2003", To = "1001", Body = body, View = "0",
+            Datetime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
+        });
+        Receive("Консультация в пятницу.");
         Assert.Contains("!! Уведомление: У вас новое сообщение! [Ок]", Run("wait 61"));
-        Assert.Contains("| Да, приходите в среду.", Run("tap Ок"));
+        var screen = Run("tap Ок");
+        Assert.DoesNotContain("!!", screen);
+        Assert.Contains("| Консультация в пятницу.", screen);
+
+        Receive("Аудитория 101.");
+        Assert.Contains("!! Уведомление: У вас новое сообщение! [Ок]", Run("wait 61"));
+        Assert.Contains("| Аудитория 101.", Run("tap Ок"));
     }
 }

@@ -85,6 +85,10 @@ public class PagesTests : AppTest
 
         Assert.Equal(OddWeek(0), Run("tap Текущая").Contains(empty));
         Assert.Equal(OddWeek(7), Run("tap Следующая").Contains(empty));
+
+        Server.Data.Lessons.Add(new Lesson { Id = "9", Discipline = "Консультация", Weekday = "6", Time = "10:00-11:30", Group = "601", Teacher = "9999" });
+        Assert.Contains(empty, SignInWithGroup(1));
+        Assert.Contains(empty, Run("tap Прошлая"));
     }
 
     [Fact]
@@ -118,6 +122,10 @@ public class PagesTests : AppTest
         screen = Run("back", "back", "row 2", "tap Дополнительная информация");
         Assert.Contains("Дисциплины\n1. Кафедра физики", screen);
         Assert.DoesNotContain("Почта:", screen);
+
+        Server.Data.Users.RemoveAll(user => user.Id == "2003");
+        Assert.Contains("!! Произошла ошибка: " + ErrorMessage.DefaultBodyError, Run("back", "back", "row 3", "tap Дополнительная информация"));
+        Assert.DoesNotContain("[loading]", Run("tap Ок"));
     }
 
     [Fact]
@@ -136,6 +144,12 @@ public class PagesTests : AppTest
         screen = Run("pick Picker_grades 2");
         Assert.Contains("1. Программирование [Курсовая работа] | Отлично\n2. Физика", screen);
         Assert.DoesNotContain("4. ", screen);
+
+        Server.Data.Grades.RemoveAll(grade => grade.Student == "1001");
+        screen = Run("menu", "tap МОИ ОЦЕНКИ");
+        Assert.StartsWith("== Оценки ==", screen);
+        Assert.DoesNotContain("1. ", screen);
+        Assert.DoesNotContain("[loading]", screen);
     }
 
     [Fact]
@@ -157,7 +171,8 @@ public class PagesTests : AppTest
         Assert.Contains("Необходимо выбрать группу из списка!", Run("tap НАСТРОЙКИ", "tap Сохранить"));
         Assert.Contains("Ваша выбранная группа была сохранена.", Run("tap Ок", "pick PikGroup 1", "tap Сохранить"));
         Assert.Equal("601", SavingData.StudentGroupNumber);
-        Assert.DoesNotContain("Анализ данных", Run("tap Ок", "menu", "tap РАСПИСАНИЕ", "tap Обновить"));
+        Assert.Equal("601", Phone.App.Properties["Group"]);
+        Assert.DoesNotContain("Анализ данных", Run("tap Ок", "menu", "tap РАСПИСАНИЕ"));
 
         SignIn("ivanov", "ivanov123");
         Assert.DoesNotContain("[picker", Run("menu", "tap НАСТРОЙКИ"));

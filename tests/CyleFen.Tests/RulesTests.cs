@@ -12,6 +12,7 @@ public class RulesTests : AppTest
     [InlineData("1.1.0", true)]
     [InlineData("0.9.9", false)]
     [InlineData("1.0.8", false)]
+    [InlineData("1.0.8.1", true)]
     public void A_server_version_is_newer_when_its_first_differing_part_is_a_greater_number(string version, bool newer)
     {
         var equalsVersionApp = typeof(Main).GetMethod("EqualsVersionApp", BindingFlags.NonPublic | BindingFlags.Static);

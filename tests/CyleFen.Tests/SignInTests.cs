@@ -1,6 +1,7 @@
 using CyleFen.CommonClass;
 using CyleFen.Constants;
 using CyleFen.Enums;
+using CyleFen.Server;
 using Xunit;
 
 namespace CyleFen.Tests;
@@ -51,7 +52,7 @@ public class SignInTests : AppTest
     public void A_student_whose_course_has_no_group_stays_at_sign_in()
     {
         Assert.Contains("По вашему направлению не нашлось ни одной группы обучения.", SignIn("kuznetsov", "kuznetsov123"));
-        Assert.StartsWith("== Register ==", Run("tap Ок", "tap Ок"));
+        Assert.StartsWith("== Register ==", Run("tap Ок"));
     }
 
     [Fact]
@@ -76,6 +77,18 @@ public class SignInTests : AppTest
     public void A_wrong_password_is_refused()
     {
         Assert.Contains("!! Ошибка авторизации: Вы ввели неправильные входные данные.", SignIn("ivanov", "wrong"));
+        Assert.Contains("[button Вход]", Run("tap Ок"));
+    }
+
+    [Fact]
+    public void A_user_of_no_known_role_or_an_unreachable_server_gets_an_error_at_sign_in()
+    {
+        Server.Data.Users.Add(new User { Id = "5001", Login = "graduate", Password = "graduate123", Family = "Носов", Name = "Илья" });
+
+        Assert.Contains("!! Произошла ошибка: " + ErrorMessage.DefaultBodyError, SignIn("graduate", "graduate123"));
+        Assert.DoesNotContain("[loading]", Run("tap Ок"));
+        StopServer();
+        Assert.Contains("!! Произошла ошибка: " + ErrorMessage.DefaultBodyError, Run("tap Вход"));
         Assert.Contains("[button Вход]", Run("tap Ок"));
     }
 

@@ -18,10 +18,10 @@ namespace CyleFen.CommonClass
         {
             // Newlines become spaces first, so tags split across lines are still removed.
             messageText = messageText.Replace("\n", " ");
-            // Strips tag words such as quote and header; the now-empty brackets "[]" are removed
-            // next.
-            var pattern = "(quote|/quote|header|/header|footer|/footer)";
-            // Example: "[quote]hi[/quote]" becomes "[]hi[/]"; only "[]" goes, so "[/]" stays.
+            // Strips the tag words quote, header and footer inside brackets, so the same words in
+            // the text stay; the now-empty brackets "[]" are removed next.
+            var pattern = @"(?<=\[)/?(quote|header|footer)(?=\])";
+            // Example: "[quote]hi[/quote]" becomes "[]hi[]", and then "hi".
             return Regex.Replace(messageText, pattern, string.Empty).Replace("[]", "")
                 .Replace("&quot;", "\"").Replace("  ", " ");
         }

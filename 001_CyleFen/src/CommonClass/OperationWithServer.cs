@@ -1,4 +1,4 @@
-using CyleFen.Constants;
+﻿using CyleFen.Constants;
 using CyleFen.Models.Dto.Response;
 using Newtonsoft.Json;
 using System;
@@ -84,10 +84,17 @@ namespace CyleFen.CommonClass
             //Encoding body in UTF-8 => string
             var content = new StringContent(Json);
 
-            // The reply is ignored, and as async void any exception is lost to the caller.
-            var result = await SavingData.Client.PostAsync(
+            // The reply is ignored. A report that can't be sent is dropped: as async void, an
+            // exception here would reach no caller and end the app.
+            try
+            {
+                var result = await SavingData.Client.PostAsync(
     
-            Url.RequestUrl, content);
+                Url.RequestUrl, content);
+            }
+            catch (Exception)
+            {
+            }
 
         }
     }

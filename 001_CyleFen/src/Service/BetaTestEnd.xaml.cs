@@ -18,7 +18,8 @@ namespace CyleFen.Service
 
             Navigation.PopToRootAsync();
 
-            Task.Run(async () =>
+            // Navigation belongs to the main thread.
+            Device.BeginInvokeOnMainThread(async () =>
             {
                 await Navigation.PopToRootAsync();
             });

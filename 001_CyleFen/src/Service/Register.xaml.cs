@@ -69,18 +69,29 @@ namespace CyleFen.Service
                 return;
             }
 
-            var data = JsonConvert.DeserializeObject<CyleFen.Models.Dto.Request.UserInfoRequestDto>(_dataResult);
-
-            // Access is compared as the string "false"; any other value, including null, counts as
-            // a successful sign-in.
-            if(data.Access == "false")
+            // A body that is not user JSON, or a user group of no known role, is reported like a
+            // failed request.
+            try
             {
-                await DisplayAlert("Ошибка авторизации", "Вы ввели неправильные входные данные. Пожалуйста, проверьте логин и пароль.", "Ок");
-                DataLoadingIndicator.IsVisible = false; //Выключаем индикатор загрузки
-                return;
-            }
+                var data = JsonConvert.DeserializeObject<CyleFen.Models.Dto.Request.UserInfoRequestDto>(_dataResult);
 
-            SelectUserType(data);
+                // Access is compared as the string "false"; any other value, including null,
+                // counts as a successful sign-in.
+                if(data.Access == "false")
+                {
+                    await DisplayAlert("Ошибка авторизации", "Вы ввели неправильные входные данные. Пожалуйста, проверьте логин и пароль.", "Ок");
+                    DataLoadingIndicator.IsVisible = false; //Выключаем индикатор загрузки
+                    return;
+                }
+
+                SelectUserType(data);
+            }
+            catch (Exception ex)
+            {
+                string errorMessage = CommonMethods.SendErrorMessage($"{this.GetType()}.{nameof(UserAithorization)}: {ex.Message}");
+                await DisplayAlert("Произошла ошибка", errorMessage, "Ок");
+                DataLoadingIndicator.IsVisible = false; //Выключаем индикатор загрузки
+            }
         }
         private async System.Threading.Tasks.Task<string> SendRequest_UserAithorization()
         {
@@ -118,8 +129,8 @@ namespace CyleFen.Service
 
                 case UserType.Teacher: StartSettingsTeacher(); break;
 
-                // Any other user group raises an exception here. This method runs after the try
-                // block in UserAithorization, so the exception is not caught there.
+                // An unknown user group raises an exception here, which UserAithorization catches
+                // and shows as an error.
                 case UserType.Unknown: throw new Exception();
 
             }
@@ -144,15 +155,16 @@ namespace CyleFen.Service
             if (String.IsNullOrWhiteSpace(_dataResult))
             {
                 await DisplayAlert("Не удалось получить ответ от сервера", "Не удалось получить данные об аккаунте. Попробуйте повторить позже.", "Ок");
+                DataLoadingIndicator.IsVisible = false; //Выключаем индикатор загрузки
                 return;
             }
 
             // A literal "0" body means no schedule exists for this teacher; it is checked before
-            // deserializing because it does not fit GetTeacherIdRequestDto. On this return and the
-            // empty-response return above, the loading indicator stays visible.
+            // deserializing because it does not fit GetTeacherIdRequestDto.
             if (_dataResult == "0")
             {
                 await DisplayAlert("Произошла ошибка", "Для вашей учетной записи не найдено расписание, на данный момент доступа к приложению ограничен.", "Ок");
+                DataLoadingIndicator.IsVisible = false; //Выключаем индикатор загрузки
                 return;
             }
 
@@ -196,25 +208,35 @@ namespace CyleFen.Service
             }
             catch (Exception ex)
             {
-                string errorMessage = CommonMethods.SendErrorMessage($"{this.GetType()}.{nameof(StartSettingsTeacher)}: {ex.Message}");
+                string errorMessage = CommonMethods.SendErrorMessage($"{this.GetType()}.{nameof(GetStudentGroups)}: {ex.Message}");
                 await DisplayAlert("Произошла ошибка", errorMessage, "Ок");
                 DataLoadingIndicator.IsVisible = false; //Выключаем индикатор загрузки
                 return;
             }
 
-            // An empty list is reported here but execution continues; the wrapped array then
-            // deserializes with zero groups, so case 0 below shows the same alert a second time
-            // and hides the indicator.
             if (dataGroupListResult == "[]")
             {
                 await DisplayAlert("Ошибка входа", "По вашему направлению не нашлось ни одной группы обучения.", "Ок");
+                DataLoadingIndicator.IsVisible = false; //Выключаем индикатор загрузки
+                return;
             }
 
             // The server returns a bare JSON array, so it is wrapped in an object with a "Groups"
             // property to match StudentGroupRequestDto. For example, [{...}] becomes
-            // {"Groups":[{...}]}.
+            // {"Groups":[{...}]}. A body that is not such an array is reported like a failed
+            // request.
             dataGroupListResult = "{\"Groups\":" + dataGroupListResult + "}"; //Костыль
-            _dataGroupsStudent = JsonConvert.DeserializeObject<StudentGroupRequestDto>(dataGroupListResult);
+            try
+            {
+                _dataGroupsStudent = JsonConvert.DeserializeObject<StudentGroupRequestDto>(dataGroupListResult);
+            }
+            catch (Exception ex)
+            {
+                string errorMessage = CommonMethods.SendErrorMessage($"{this.GetType()}.{nameof(GetStudentGroups)}: {ex.Message}");
+                await DisplayAlert("Произошла ошибка", errorMessage, "Ок");
+                DataLoadingIndicator.IsVisible = false; //Выключаем индикатор загрузки
+                return;
+            }
 
             switch (_dataGroupsStudent.Groups.Length)
             {
