@@ -361,7 +361,7 @@ namespace CyleFen.Service
         public void NoAuthData(object sender, EventArgs e)
         {
             // PushAsync requires this page to be hosted inside a NavigationPage.
-            Navigation.PushAsync(new NoDataАuthentication());
+            Navigation.PushAsync(new NoDataAuthentication());
         }
     }
 }

@@ -6,7 +6,7 @@ namespace CyleFen.CommonClass.TemplateSelector
     /// <summary>
     /// Picks a grade row template from IsDuty.
     /// </summary>
-    public class GraresSelector : DataTemplateSelector
+    public class GradesSelector : DataTemplateSelector
     {
 
         /// <summary>

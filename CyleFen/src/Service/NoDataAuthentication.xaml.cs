@@ -13,9 +13,9 @@ using Xamarin.Forms.Xaml;
 namespace CyleFen.Service
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class NoDataАuthentication : ContentPage
+    public partial class NoDataAuthentication : ContentPage
     {
-        public NoDataАuthentication()
+        public NoDataAuthentication()
         {
             InitializeComponent();
             // The load is fire-and-forget. The constructor returns while the page fetch is still
