@@ -18,7 +18,7 @@ namespace CyleFen
         protected override void OnStart()
         {
             // Marks the app as in the foreground; OnSleep clears this and OnResume sets it again.
-            SavingData.ProgrammIsLive = true;
+            SavingData.ProgramIsLive = true;
 
             DataEncryption.CreateKey();
 
@@ -46,13 +46,13 @@ namespace CyleFen
         protected override void OnSleep()
         {
             // Handle when your app sleeps
-            SavingData.ProgrammIsLive = false;
+            SavingData.ProgramIsLive = false;
         }
 
         protected override void OnResume()
         {
             // Handle when your app resumes
-            SavingData.ProgrammIsLive = true;
+            SavingData.ProgramIsLive = true;
         }
 
     }

@@ -26,12 +26,12 @@ namespace CyleFen
             CheckingNewMessagesLoop();
 
             // ПРОВЕРКА АКТУАЛЬНОГО ВРЕМЕНИ И ВЕРСИИ
-            ChekingCurrentDateAndVersion();
+            CheckingCurrentDateAndVersion();
 
             NavigationPage.SetHasNavigationBar(this, false);
 
             Name_user.Text = SavingData.Name;
-            // This literal must match the one in EqualsVersionApp, or the label will show a
+            // This literal must match the one in ServerVersionIsNewer, or the label will show a
             // different version from the one compared with the server.
             Label_version.Text = "версия приложения: 1.0.8";
 
@@ -58,9 +58,9 @@ namespace CyleFen
             {
                 Button_Chatting();
             };
-            TapMaxs.Tapped += (s, e) =>
+            TapGrades.Tapped += (s, e) =>
             {
-                Button_Maxs();
+                Button_Grades();
             };
             TapDocuments.Tapped += (s, e) =>
             {
@@ -107,7 +107,7 @@ namespace CyleFen
             // Teachers don't see the teachers list, grades or documents. Schedule, chat and
             // settings stay visible.
             Stack_Teachers.IsVisible = false;
-            Stack_Maxs.IsVisible = false;
+            Stack_Grades.IsVisible = false;
             Stack_Documents.IsVisible = false;
 
             Button_Schedule();
@@ -119,35 +119,35 @@ namespace CyleFen
             // Managers see only chat and settings, so chat is opened as the first page.
             Stack_Schedule.IsVisible = false;
             Stack_Teachers.IsVisible = false;
-            Stack_Maxs.IsVisible = false;
+            Stack_Grades.IsVisible = false;
             Stack_Documents.IsVisible = false;
 
             Button_Chatting();
         }
 
         // ПРОВЕРКА АКТУАЛЬНОГО ВРЕМЕНИ И ВЕРСИИ
-        private async void ChekingCurrentDateAndVersion()
+        private async void CheckingCurrentDateAndVersion()
         {
             // ПРОВЕРКА АКТУАЛЬНОГО ВРЕМЕНИ И ВЕРСИИ
             var currentDataResult = string.Empty;
             try
             {
-                currentDataResult = await SendRequest_ChekingCurrentDateAndVersion();
+                currentDataResult = await SendRequest_CheckingCurrentDateAndVersion();
             }
             catch (Exception ex)
             {
-                CommonMethods.SendErrorMessage($"{this.GetType()}.{nameof(ChekingCurrentDateAndVersion)}: {ex.Message}");
+                CommonMethods.SendErrorMessage($"{this.GetType()}.{nameof(CheckingCurrentDateAndVersion)}: {ex.Message}");
                 const string messageError = "Не удалось проверить текущую версию приложения, необходимо подключение к интернету.";
                 await DisplayAlert("Произошла ошибка", messageError, "Ок");
                 // If the request fails, the user is taken to the update page, as happens when a
                 // newer version is found.
-                GotoUpdateProgrammMenu();
+                GotoUpdateProgramMenu();
                 return;
             }
 
             if (string.IsNullOrWhiteSpace(currentDataResult))
             {
-                var errorSavedId = CommonMethods.SendErrorMessage($"{this.GetType()}.{nameof(ChekingCurrentDateAndVersion)}: {nameof(currentDataResult)}");
+                var errorSavedId = CommonMethods.SendErrorMessage($"{this.GetType()}.{nameof(CheckingCurrentDateAndVersion)}: {nameof(currentDataResult)}");
                 await DisplayAlert("Произошла ошибка", errorSavedId, "Ок");
                 return;
             }
@@ -163,18 +163,18 @@ namespace CyleFen
 
             // This is true only when the server version is newer. An equal or older version keeps
             // the user on this page.
-            if (EqualsVersionApp(currentDateAndVersion.VersionApp))
+            if (ServerVersionIsNewer(currentDateAndVersion.VersionApp))
             {
-                GotoUpdateProgrammMenu();
+                GotoUpdateProgramMenu();
             }
         }
 
         /// <summary>
         /// Отправить запрос 
         /// </summary>
-        private async Task<string> SendRequest_ChekingCurrentDateAndVersion()
+        private async Task<string> SendRequest_CheckingCurrentDateAndVersion()
         {
-            string ckecingCurrentDateAndVersionResult = await OperationWithServer.SendRequest(new BaseAuthorizationResponseDto
+            string checkingCurrentDateAndVersionResult = await OperationWithServer.SendRequest(new BaseAuthorizationResponseDto
             {
                 AuthorizationData = new AuthorizationData
                 {
@@ -185,7 +185,7 @@ namespace CyleFen
             },
             Url.RequestUrl);
 
-            return ckecingCurrentDateAndVersionResult;
+            return checkingCurrentDateAndVersionResult;
         }
 
         /// <summary>
@@ -195,7 +195,7 @@ namespace CyleFen
         /// false at the first, and "1.0.8" reaches the end and gives false. A part that the app's
         /// version lacks counts as 0, so "1.0.8.1" gives true at the fourth.
         /// </summary>
-        private static bool EqualsVersionApp(string versionFromServer)
+        private static bool ServerVersionIsNewer(string versionFromServer)
         {
             string[] versionNumbersWithDotFromServer = versionFromServer.Split('.');
             // Keep this in sync with the text on Label_version.
@@ -219,7 +219,7 @@ namespace CyleFen
             return false;
         }
 
-        private void GotoUpdateProgrammMenu()
+        private void GotoUpdateProgramMenu()
         {
             var startMenu = new BetaTestEnd();
             var navstartMenu = new NavigationPage(startMenu)
@@ -235,8 +235,8 @@ namespace CyleFen
         private async void CheckingNewMessagesLoop()
         {
             // The flag is read only once per cycle, so the loop can run for up to 30 seconds after
-            // ProgrammIsLive becomes false.
-            while (SavingData.ProgrammIsLive == true)
+            // ProgramIsLive becomes false.
+            while (SavingData.ProgramIsLive == true)
             {
                 // This is not awaited. A request that takes longer than the 30 second delay can
                 // overlap with the next one.
@@ -346,12 +346,12 @@ namespace CyleFen
             IsPresented = false;
         }
 
-        private void Button_Maxs()
+        private void Button_Grades()
         {
             Style_Clear();
 
-            Stack_Maxs.BackgroundColor = Color.LightGray;
-            Text_Maxs.TextColor = Color.Green;
+            Stack_Grades.BackgroundColor = Color.LightGray;
+            Text_Grades.TextColor = Color.Green;
 
             var mainMenu = new Grades();
             var navMainMenu = new NavigationPage(mainMenu)
@@ -435,8 +435,8 @@ namespace CyleFen
             Text_Schedule.TextColor = Color.Black;
             Stack_Chatting.BackgroundColor = Color.Transparent;
             Text_Chatting.TextColor = Color.Black;
-            Stack_Maxs.BackgroundColor = Color.Transparent;
-            Text_Maxs.TextColor = Color.Black;
+            Stack_Grades.BackgroundColor = Color.Transparent;
+            Text_Grades.TextColor = Color.Black;
             Stack_Teachers.BackgroundColor = Color.Transparent;
             Text_Teachers.TextColor = Color.Black;
             Stack_Settings.BackgroundColor = Color.Transparent;

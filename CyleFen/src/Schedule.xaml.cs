@@ -73,11 +73,11 @@ namespace CyleFen
             CurrentWeek(null, null);
         }
 
-        private void GetDataSchedule(DataWeek dataMyshcedule)
+        private void GetDataSchedule(DataWeek dataMySchedule)
         {
             // A week that never loaded, or an empty one, clears the list and shows the footer
             // message in its place.
-            if (dataMyshcedule == null || dataMyshcedule.data.Length == 0)
+            if (dataMySchedule == null || dataMySchedule.data.Length == 0)
             {
                 NoData.IsVisible = true; 
                 OVER.ItemsSource = null;
@@ -86,7 +86,7 @@ namespace CyleFen
             
             // GroupBy keeps groups in the order each day first appears, so days are listed in the
             // order the server returns them.
-            var sortedScheduleGroup = new ObservableCollection<Grouping<string, ScheduleInfo>>(ConvertDataSchedule(dataMyshcedule, _studentSchedule)
+            var sortedScheduleGroup = new ObservableCollection<Grouping<string, ScheduleInfo>>(ConvertDataSchedule(dataMySchedule, _studentSchedule)
                 .GroupBy(p => p.date)
                 .Select(g => new Grouping<string, ScheduleInfo>(g.Key, g)));
 
@@ -95,11 +95,11 @@ namespace CyleFen
             NoData.IsVisible = false;
         }
 
-        private List<ScheduleInfo> ConvertDataSchedule(DataWeek dataMyshcedule, bool studentSchedule)
+        private List<ScheduleInfo> ConvertDataSchedule(DataWeek dataMySchedule, bool studentSchedule)
         {
             var scheduleInfoList = new List<ScheduleInfo>();
 
-            foreach (var elem in dataMyshcedule.data)
+            foreach (var elem in dataMySchedule.data)
             {
                 var scheduleInfo = new ScheduleInfo
                 {

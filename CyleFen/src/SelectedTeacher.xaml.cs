@@ -478,7 +478,7 @@ namespace CyleFen
         }
 
         //Переход на окно дополнительной информации о учителе
-        public async void OpenDiscipline(object sender, EventArgs e)
+        public async void OpenInfoAboutTeacher(object sender, EventArgs e)
         {
             await Navigation.PushAsync(new InfoAboutTeacher(_idTeacher));
         }

@@ -17,7 +17,7 @@ namespace CyleFen
     public partial class Settings : ContentPage
     {
 
-        private StudentGroupRequestDto _dataStundetGroups;
+        private StudentGroupRequestDto _dataStudentGroups;
 
 
         public Settings()
@@ -76,7 +76,7 @@ namespace CyleFen
             // a failed request.
             string finalString = "{\"Groups\":" + dataGroupsResult + "}";
             try {
-                _dataStundetGroups = JsonConvert.DeserializeObject<StudentGroupRequestDto>(finalString);
+                _dataStudentGroups = JsonConvert.DeserializeObject<StudentGroupRequestDto>(finalString);
             }
             catch (Exception e) {
                 CommonMethods.SendErrorMessage(
@@ -88,8 +88,8 @@ namespace CyleFen
 
             // The picker, save button and divider stay hidden unless there are at least two
             // groups, so with a single group there is nothing to choose and nothing is shown.
-            if (_dataStundetGroups.Groups.Length > 1) {
-                foreach (Group arrayItem in _dataStundetGroups.Groups) {
+            if (_dataStudentGroups.Groups.Length > 1) {
+                foreach (Group arrayItem in _dataStudentGroups.Groups) {
                     PikGroup.Items.Add(arrayItem.Name);
                 }
 
@@ -128,7 +128,7 @@ namespace CyleFen
             {
                 // Matches by display name, so if two groups share a name the last matching Id in
                 // the array is the one saved.
-                foreach(Group arrayItem in _dataStundetGroups.Groups)
+                foreach(Group arrayItem in _dataStudentGroups.Groups)
                 {
                     if (PikGroup.Items[PikGroup.SelectedIndex] == arrayItem.Name)
                     {

@@ -15,9 +15,9 @@ public class RulesTests : AppTest
     [InlineData("1.0.8.1", true)]
     public void A_server_version_is_newer_when_its_first_differing_part_is_a_greater_number(string version, bool newer)
     {
-        var equalsVersionApp = typeof(Main).GetMethod("EqualsVersionApp", BindingFlags.NonPublic | BindingFlags.Static);
+        var serverVersionIsNewer = typeof(Main).GetMethod("ServerVersionIsNewer", BindingFlags.NonPublic | BindingFlags.Static);
 
-        Assert.Equal(newer, equalsVersionApp.Invoke(null, new object[] { version }));
+        Assert.Equal(newer, serverVersionIsNewer.Invoke(null, new object[] { version }));
     }
 
     [Fact]

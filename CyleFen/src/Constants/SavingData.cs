@@ -68,6 +68,6 @@ namespace CyleFen.Constants
         /// <summary>
         /// Программа запущена
         /// </summary>
-        public static bool ProgrammIsLive;
+        public static bool ProgramIsLive;
     }
 }

@@ -55,7 +55,7 @@ namespace CyleFen.Constants
         public const string Vkgroup = "https://vk.com/university_example";
 
 
-        public const string Insagram = "https://www.instagram.com/university_example/";
+        public const string Instagram = "https://www.instagram.com/university_example/";
 
 
         public const string Youtube = "https://www.youtube.com/channel/YOUR_CHANNEL_ID";

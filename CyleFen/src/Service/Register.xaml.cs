@@ -29,7 +29,7 @@ namespace CyleFen.Service
         }
 
         //Авторизация пользователя
-        private async void UserAithorization(object sender, EventArgs e)
+        private async void UserAuthorization(object sender, EventArgs e)
         {
             if (String.IsNullOrWhiteSpace(Entry_Login.Text))
             {
@@ -49,11 +49,11 @@ namespace CyleFen.Service
             {
                 // The response is stored in the shared field, which StartSettingsTeacher later
                 // overwrites with its own response.
-                _dataResult = await SendRequest_UserAithorization();
+                _dataResult = await SendRequest_UserAuthorization();
             }
             catch (Exception ex)
             {
-                string errorMessage = CommonMethods.SendErrorMessage($"{this.GetType()}.{nameof(UserAithorization)}: {ex.Message}");
+                string errorMessage = CommonMethods.SendErrorMessage($"{this.GetType()}.{nameof(UserAuthorization)}: {ex.Message}");
                 await DisplayAlert("Произошла ошибка", errorMessage, "Ок");
                 DataLoadingIndicator.IsVisible = false; //Выключаем индикатор загрузки
                 return;
@@ -63,7 +63,7 @@ namespace CyleFen.Service
             // as an error and not as a wrong password.
             if (String.IsNullOrWhiteSpace(_dataResult))
             {
-                string errorMessage = CommonMethods.SendErrorMessage($"{this.GetType()}.{nameof(UserAithorization)}: {nameof(_dataResult)}");
+                string errorMessage = CommonMethods.SendErrorMessage($"{this.GetType()}.{nameof(UserAuthorization)}: {nameof(_dataResult)}");
                 await DisplayAlert("Произошла ошибка", errorMessage, "Ок");
                 DataLoadingIndicator.IsVisible = false; //Выключаем индикатор загрузки
                 return;
@@ -88,12 +88,12 @@ namespace CyleFen.Service
             }
             catch (Exception ex)
             {
-                string errorMessage = CommonMethods.SendErrorMessage($"{this.GetType()}.{nameof(UserAithorization)}: {ex.Message}");
+                string errorMessage = CommonMethods.SendErrorMessage($"{this.GetType()}.{nameof(UserAuthorization)}: {ex.Message}");
                 await DisplayAlert("Произошла ошибка", errorMessage, "Ок");
                 DataLoadingIndicator.IsVisible = false; //Выключаем индикатор загрузки
             }
         }
-        private async System.Threading.Tasks.Task<string> SendRequest_UserAithorization()
+        private async System.Threading.Tasks.Task<string> SendRequest_UserAuthorization()
         {
             return await OperationWithServer.SendRequest(new BaseAuthorizationResponseDto()
             {
@@ -129,7 +129,7 @@ namespace CyleFen.Service
 
                 case UserType.Teacher: StartSettingsTeacher(); break;
 
-                // An unknown user group raises an exception here, which UserAithorization catches
+                // An unknown user group raises an exception here, which UserAuthorization catches
                 // and shows as an error.
                 case UserType.Unknown: throw new Exception();
 
@@ -294,7 +294,7 @@ namespace CyleFen.Service
         }
 
         //Авторизация пользователя нескольких групп
-        private async void DufGroupAuthUser(object sender, EventArgs e) //Если у одного направления обучения нашлось несколько групп и пользователей это выбор такой выбор
+        private async void ManyGroupsAuthUser(object sender, EventArgs e) //Если у одного направления обучения нашлось несколько групп и пользователей это выбор такой выбор
         {
             // SelectedIndex is -1 until the user picks an item, and the group list stays on screen
             // for another try.

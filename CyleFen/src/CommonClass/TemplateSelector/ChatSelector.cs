@@ -40,19 +40,19 @@ namespace CyleFen.CommonClass.TemplateSelector
             }
             else
             {
-                if (((Message)item).TypeInbox == CastomTypeOfMessage.InNotWiewMessage)
+                if (((Message)item).TypeInbox == CustomTypeOfMessage.InNotViewMessage)
                 {
                     return InMessage0;
                 }
                 else
                 {
-                    if (((Message)item).TypeInbox == CastomTypeOfMessage.InWiewMessage)
+                    if (((Message)item).TypeInbox == CustomTypeOfMessage.InViewMessage)
                     {
                         return InMessage1;
                     }
                     else
                     {
-                        if (((Message)item).TypeInbox == CastomTypeOfMessage.OutNotWiewMessage)
+                        if (((Message)item).TypeInbox == CustomTypeOfMessage.OutNotViewMessage)
                         {
                             return OutMessage0;
                         }
