@@ -27,10 +27,8 @@ namespace CyleFen
             if (Application.Current.Properties.TryGetValue("login", out var s))
             {
                 // The key must be created before decrypting the stored login and password.
-                string login = DataEncryption.DecryptString(SavingData.KeyEncrypt, Convert.ToString(Application.Current.Properties["login"]));
-                string password = DataEncryption.DecryptString(SavingData.KeyEncrypt, Convert.ToString(Application.Current.Properties["password"]));
-                SavingData.Login = login;
-                SavingData.Password = password;
+                SavingData.Login = DataEncryption.DecryptString(SavingData.KeyEncrypt, Convert.ToString(Application.Current.Properties["login"]));
+                SavingData.Password = DataEncryption.DecryptString(SavingData.KeyEncrypt, Convert.ToString(Application.Current.Properties["password"]));
                 SavingData.UserType = (Enums.UserType)Application.Current.Properties["userType"];
                 SavingData.Name = Convert.ToString(Application.Current.Properties["Name_student"]);
                 SavingData.LastName = Convert.ToString(Application.Current.Properties["LastName_student"]);

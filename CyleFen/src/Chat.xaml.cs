@@ -160,8 +160,7 @@ namespace CyleFen
                     // as they are.
                     if (_messageBody.Length > 36)
                     {
-                        var count = _messageBody.Length - 36;
-                        _messageBody = _messageBody.Remove(_messageBody.Length - count) + "...";
+                        _messageBody = _messageBody.Remove(36) + "...";
                     }
                     // A View of "1" gives the "1" suffix. Any other value, including null, gives
                     // "0". The resulting string is what the page's template selector receives
@@ -174,8 +173,7 @@ namespace CyleFen
                     // 40-character body becomes 35 characters.
                     if (_messageBody.Length > 32)
                     {
-                        var count = _messageBody.Length - 32;
-                        _messageBody = _messageBody.Remove(_messageBody.Length - count) + "...";
+                        _messageBody = _messageBody.Remove(32) + "...";
                     }
                     _messageType = message.View == "1" ? "out1" : "out0";
                 }

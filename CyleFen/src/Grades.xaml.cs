@@ -1,4 +1,3 @@
-using Newtonsoft.Json;
 using System.Collections.Generic;
 using CyleFen.CommonClass;
 using System;
@@ -125,7 +124,7 @@ namespace CyleFen
 
         private async Task<string> SendRequest_LoadingDataGrades()
         {
-            var response = await OperationWithServer.SendRequest<BaseAuthorizationResponseDto>(new BaseAuthorizationResponseDto
+            return await OperationWithServer.SendRequest<BaseAuthorizationResponseDto>(new BaseAuthorizationResponseDto
             {
                 AuthorizationData = new AuthorizationData
                 {
@@ -135,8 +134,6 @@ namespace CyleFen
                 Method = "grades"
             },
             Url.RequestUrl);
-
-            return response;
         }
 
         private bool CheckingUnsuccessfulCourse(string grade)

@@ -174,7 +174,7 @@ namespace CyleFen
         /// </summary>
         private async Task<string> SendRequest_CheckingCurrentDateAndVersion()
         {
-            string checkingCurrentDateAndVersionResult = await OperationWithServer.SendRequest(new BaseAuthorizationResponseDto
+            return await OperationWithServer.SendRequest(new BaseAuthorizationResponseDto
             {
                 AuthorizationData = new AuthorizationData
                 {
@@ -184,8 +184,6 @@ namespace CyleFen
                 Method = "current_datetime"
             },
             Url.RequestUrl);
-
-            return checkingCurrentDateAndVersionResult;
         }
 
         /// <summary>
@@ -296,7 +294,7 @@ namespace CyleFen
         /// </summary>
         private async Task<string> SendRequest_SearchNewMessage()
         {
-            string SearchNewMessageResult = await OperationWithServer.SendRequest(new BaseAuthorizationResponseDto
+            return await OperationWithServer.SendRequest(new BaseAuthorizationResponseDto
             {
                 AuthorizationData = new AuthorizationData
                 {
@@ -306,8 +304,6 @@ namespace CyleFen
                 Method = "new_messages"
             },
             Url.RequestUrl);
-
-            return SearchNewMessageResult;
         }
 
         private void Button_Schedule()

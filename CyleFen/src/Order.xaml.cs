@@ -35,7 +35,7 @@ namespace CyleFen
             catch (Exception ex)
             {
                 var errorDto = CommonMethods.SendErrorMessage($"{GetType()}.{nameof(UploadingOrders)}: {ex.Message}");
-                await DisplayAlert($"Произошла ошибка", $"{errorDto}", "Ок");
+                await DisplayAlert("Произошла ошибка", errorDto, "Ок");
                 DataLoadingIndicator.IsVisible = false;
                 return;
             }
@@ -43,7 +43,7 @@ namespace CyleFen
             if (string.IsNullOrWhiteSpace(ordersResult))
             {
                 var errorDto = CommonMethods.SendErrorMessage($"{GetType()}.{nameof(UploadingOrders)}: {nameof(ordersResult)} was empty");
-                await DisplayAlert($"Произошла ошибка", $"{errorDto}", "Ок");
+                await DisplayAlert("Произошла ошибка", errorDto, "Ок");
                 DataLoadingIndicator.IsVisible = false;
                 return;
             }
@@ -52,7 +52,7 @@ namespace CyleFen
             // to read OrderList.
             if (request.Access == "false")
             {
-                await DisplayAlert($"Ошибка входа", "Вы ввели неправильные входные данные. " +
+                await DisplayAlert("Ошибка входа", "Вы ввели неправильные входные данные. " +
                     "Пожалуйста, проверьте логин и пароль.", "Ок" );
                 DataLoadingIndicator.IsVisible = false;
                 return;
@@ -70,7 +70,7 @@ namespace CyleFen
         }
         private async Task<string> SendRequest_UploadingOrders()
         {
-            var request = await OperationWithServer.SendRequest(new BaseAuthorizationResponseDto
+            return await OperationWithServer.SendRequest(new BaseAuthorizationResponseDto
             {
                 AuthorizationData = new AuthorizationData
                 {
@@ -79,7 +79,6 @@ namespace CyleFen
                 },
                 Method = "orders"
             }, Url.RequestUrl);
-            return request;
         }
         
         /// <summary>
@@ -90,8 +89,7 @@ namespace CyleFen
         {
             if (date == null) { return "-"; }
             var splittedDate = date.Split('-');
-            var result = $"{splittedDate[2]}.{splittedDate[1]}.{splittedDate[0]}";
-            return result;
+            return $"{splittedDate[2]}.{splittedDate[1]}.{splittedDate[0]}";
         }
     }
 }

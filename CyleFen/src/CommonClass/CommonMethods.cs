@@ -80,11 +80,9 @@ namespace CyleFen.CommonClass
                 }
                 else
                 {
-                    string textError = errorMessage;
-
                     // Fire-and-forget: an async void call, so a failure while sending is not seen
                     // here.
-                    OperationWithServer.SendRequestError(textError);
+                    OperationWithServer.SendRequestError(errorMessage);
 
 
                     return ErrorMessage.DefaultBodyError;

@@ -31,11 +31,11 @@ namespace CyleFen.CommonClass
 
                 using (System.IO.MemoryStream memoryStream = new System.IO.MemoryStream())
                 {
-                    using (CryptoStream cryptoStream = new CryptoStream((System.IO.Stream)memoryStream, encryptor, CryptoStreamMode.Write))
+                    using (CryptoStream cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write))
                     {
                         // The writer must be disposed first so the final padded block is flushed
                         // before ToArray.
-                        using (System.IO.StreamWriter streamWriter = new System.IO.StreamWriter((System.IO.Stream)cryptoStream))
+                        using (System.IO.StreamWriter streamWriter = new System.IO.StreamWriter(cryptoStream))
                         {
                             streamWriter.Write(plainText);
                         }
@@ -67,9 +67,9 @@ namespace CyleFen.CommonClass
 
                 using (System.IO.MemoryStream memoryStream = new System.IO.MemoryStream(buffer))
                 {
-                    using (CryptoStream cryptoStream = new CryptoStream((System.IO.Stream)memoryStream, decryptor, CryptoStreamMode.Read))
+                    using (CryptoStream cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
                     {
-                        using (System.IO.StreamReader streamReader = new System.IO.StreamReader((System.IO.Stream)cryptoStream))
+                        using (System.IO.StreamReader streamReader = new System.IO.StreamReader(cryptoStream))
                         {
                             return streamReader.ReadToEnd();
                         }

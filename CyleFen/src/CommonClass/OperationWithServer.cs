@@ -52,11 +52,9 @@ namespace CyleFen.CommonClass
             var response = await SavingData.Client.PostAsync(
              Url.RequestSchedule, content);
 
-            var str = Regex.Replace(await response.Content.ReadAsStringAsync(), @"\\u([\da-f]{4})",
+            return Regex.Replace(await response.Content.ReadAsStringAsync(), @"\\u([\da-f]{4})",
 
                         m => ((char)Convert.ToInt32(m.Groups[1].Value, 16)).ToString());
-
-            return str;
         }
 
 
@@ -88,7 +86,7 @@ namespace CyleFen.CommonClass
             // exception here would reach no caller and end the app.
             try
             {
-                var result = await SavingData.Client.PostAsync(
+                await SavingData.Client.PostAsync(
     
                 Url.RequestUrl, content);
             }

@@ -40,19 +40,19 @@ namespace CyleFen.CommonClass.TemplateSelector
             }
             else
             {
-                if (((Message)item).TypeInbox == CustomTypeOfMessage.InNotViewMessage)
+                if (tempItem.TypeInbox == CustomTypeOfMessage.InNotViewMessage)
                 {
                     return InMessage0;
                 }
                 else
                 {
-                    if (((Message)item).TypeInbox == CustomTypeOfMessage.InViewMessage)
+                    if (tempItem.TypeInbox == CustomTypeOfMessage.InViewMessage)
                     {
                         return InMessage1;
                     }
                     else
                     {
-                        if (((Message)item).TypeInbox == CustomTypeOfMessage.OutNotViewMessage)
+                        if (tempItem.TypeInbox == CustomTypeOfMessage.OutNotViewMessage)
                         {
                             return OutMessage0;
                         }
