@@ -33,12 +33,12 @@ namespace CyleFen
                 SavingData.Name = Convert.ToString(Application.Current.Properties["Name_student"]);
                 SavingData.LastName = Convert.ToString(Application.Current.Properties["LastName_student"]);
                 MainPage = new NavigationPage(new Main())
-                { BarBackgroundColor = Color.FromHex("269e29") };
+                { BarBackgroundColor = Color.FromHex(AppSettings.DefaultBarBackgroundColor) };
             }
             else
             {
                 MainPage = new NavigationPage(new Register())
-                { BarBackgroundColor = Color.FromHex("269e29") };
+                { BarBackgroundColor = Color.FromHex(AppSettings.DefaultBarBackgroundColor) };
             }
         }
         protected override void OnSleep()

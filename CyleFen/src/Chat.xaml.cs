@@ -121,7 +121,7 @@ namespace CyleFen
                     Login = SavingData.Login,
                     Password = SavingData.Password
                 },
-                Method = "messages",
+                Method = NameServerMethod.Message,
                 Parameters = new ChatParameters()
                 {
                     onlyUsers = true,
@@ -153,7 +153,7 @@ namespace CyleFen
                     message.User.Family = "Разработчики";
                     message.User.Name = "приложения";
                 }
-                if (message.Type == "inbox")
+                if (message.Type == TypeOfMessage.InputMessage)
                 {
                     // An incoming preview keeps its first 36 characters plus "...". A 40-character
                     // body becomes 36 + 3 = 39 characters. Bodies of 36 characters or fewer stay
@@ -165,7 +165,7 @@ namespace CyleFen
                     // A View of "1" gives the "1" suffix. Any other value, including null, gives
                     // "0". The resulting string is what the page's template selector receives
                     // through TypeInbox.
-                    _messageType = message.View == "1" ? "in1" : "in0";
+                    _messageType = message.View == "1" ? CustomTypeOfMessage.InViewMessage : CustomTypeOfMessage.InNotViewMessage;
                 }
                 else
                 {
@@ -175,7 +175,7 @@ namespace CyleFen
                     {
                         _messageBody = _messageBody.Remove(32) + "...";
                     }
-                    _messageType = message.View == "1" ? "out1" : "out0";
+                    _messageType = message.View == "1" ? CustomTypeOfMessage.OutViewMessage : CustomTypeOfMessage.OutNotViewMessage;
                 }
 
                 chatMessageData.Add(new Message
@@ -272,7 +272,7 @@ namespace CyleFen
                     Login = SavingData.Login,
                     Password = SavingData.Password
                 },
-                Method = "new_messages"
+                Method = NameServerMethod.NewMessage
             }, Url.RequestUrl);
         }
 

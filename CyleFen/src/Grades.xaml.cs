@@ -131,7 +131,7 @@ namespace CyleFen
                     Login = SavingData.Login,
                     Password = SavingData.Password
                 },
-                Method = "grades"
+                Method = NameServerMethod.Grades
             },
             Url.RequestUrl);
         }

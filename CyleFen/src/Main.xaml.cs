@@ -31,9 +31,7 @@ namespace CyleFen
             NavigationPage.SetHasNavigationBar(this, false);
 
             Name_user.Text = SavingData.Name;
-            // This literal must match the one in ServerVersionIsNewer, or the label will show a
-            // different version from the one compared with the server.
-            Label_version.Text = "версия приложения: 1.0.8";
+            Label_version.Text = AppSettings.AlertVersion + AppSettings.Version;
 
             // Any role other than Manager or Teacher gets the student menu. Each Start method also
             // opens that role's first page.
@@ -181,7 +179,7 @@ namespace CyleFen
                     Login = SavingData.Login,
                     Password = SavingData.Password
                 },
-                Method = "current_datetime"
+                Method = NameServerMethod.CurrentDatetime
             },
             Url.RequestUrl);
         }
@@ -196,8 +194,7 @@ namespace CyleFen
         private static bool ServerVersionIsNewer(string versionFromServer)
         {
             string[] versionNumbersWithDotFromServer = versionFromServer.Split('.');
-            // Keep this in sync with the text on Label_version.
-            string[] versionNumbersWithDotFromApp = "1.0.8".Split('.');
+            string[] versionNumbersWithDotFromApp = AppSettings.Version.Split('.');
 
             for (int i = 0; i < versionNumbersWithDotFromServer.Length; i++)
             {
@@ -222,7 +219,7 @@ namespace CyleFen
             var startMenu = new BetaTestEnd();
             var navstartMenu = new NavigationPage(startMenu)
             {
-                BarBackgroundColor = Color.FromHex("269e29")
+                BarBackgroundColor = Color.FromHex(AppSettings.DefaultBarBackgroundColor)
             };
             // Replacing MainPage drops this whole flyout page, so the user can't go back to the
             // menu from the update page.
@@ -301,7 +298,7 @@ namespace CyleFen
                     Login = SavingData.Login,
                     Password = SavingData.Password
                 },
-                Method = "new_messages"
+                Method = NameServerMethod.NewMessage
             },
             Url.RequestUrl);
         }
@@ -317,7 +314,7 @@ namespace CyleFen
             var mainMenu = new Schedule();
             var navMainMenu = new NavigationPage(mainMenu)
             {
-                BarBackgroundColor = Color.FromHex("269e29")
+                BarBackgroundColor = Color.FromHex(AppSettings.DefaultBarBackgroundColor)
             };
             // Each tap builds a new page and a new NavigationPage, so the previous Detail page and
             // its navigation stack are discarded.
@@ -336,7 +333,7 @@ namespace CyleFen
             var mainMenu = new Chat();
             var navMainMenu = new NavigationPage(mainMenu)
             {
-                BarBackgroundColor = Color.FromHex("269e29")
+                BarBackgroundColor = Color.FromHex(AppSettings.DefaultBarBackgroundColor)
             };
             Detail = navMainMenu;
             IsPresented = false;
@@ -352,7 +349,7 @@ namespace CyleFen
             var mainMenu = new Grades();
             var navMainMenu = new NavigationPage(mainMenu)
             {
-                BarBackgroundColor = Color.FromHex("269e29")
+                BarBackgroundColor = Color.FromHex(AppSettings.DefaultBarBackgroundColor)
             };
             Detail = navMainMenu;
             IsPresented = false;
@@ -368,7 +365,7 @@ namespace CyleFen
             var mainMenu = new Order();
             var navMainMenu = new NavigationPage(mainMenu)
             {
-                BarBackgroundColor = Color.FromHex("269e29")
+                BarBackgroundColor = Color.FromHex(AppSettings.DefaultBarBackgroundColor)
             };
             Detail = navMainMenu;
             IsPresented = false;
@@ -384,7 +381,7 @@ namespace CyleFen
             var mainMenu = new Teachers();
             var navMainMenu = new NavigationPage(mainMenu)
             {
-                BarBackgroundColor = Color.FromHex("269e29")
+                BarBackgroundColor = Color.FromHex(AppSettings.DefaultBarBackgroundColor)
             };
             Detail = navMainMenu;
             IsPresented = false;
@@ -400,7 +397,7 @@ namespace CyleFen
             var mainMenu = new Settings();
             var navMainMenu = new NavigationPage(mainMenu)
             {
-                BarBackgroundColor = Color.FromHex("269e29")
+                BarBackgroundColor = Color.FromHex(AppSettings.DefaultBarBackgroundColor)
             };
             Detail = navMainMenu;
             IsPresented = false;
@@ -415,7 +412,7 @@ namespace CyleFen
             var mainMenu = new Feedback();
             var navMainMenu = new NavigationPage(mainMenu)
             {
-                BarBackgroundColor = Color.FromHex("269e29")
+                BarBackgroundColor = Color.FromHex(AppSettings.DefaultBarBackgroundColor)
             };
             Detail = navMainMenu;
             IsPresented = false;

@@ -77,7 +77,7 @@ namespace CyleFen
                     Login = SavingData.Login,
                     Password = SavingData.Password
                 },
-                Method = "orders"
+                Method = NameServerMethod.Orders
             }, Url.RequestUrl);
         }
         

@@ -83,7 +83,7 @@ namespace CyleFen
                     Login = SavingData.Login,
                     Password = SavingData.Password
                 },
-                Method = "messages",
+                Method = NameServerMethod.Message,
                 Parameters = new ChatParameters
                 {
                     user = _idTeacher,
@@ -187,11 +187,11 @@ namespace CyleFen
                 }
 
                 string typeOfMessage;
-                if (dataChat.MessageArray[number].Type == "inbox")
+                if (dataChat.MessageArray[number].Type == TypeOfMessage.InputMessage)
                 {
                     // View "1" selects the read variant, and any other value selects the unread
                     // one. ChatSelector maps these keys to templates.
-                    typeOfMessage = dataChat.MessageArray[number].View == "1" ? "in1" : "in0";
+                    typeOfMessage = dataChat.MessageArray[number].View == "1" ? CustomTypeOfMessage.InViewMessage : CustomTypeOfMessage.InNotViewMessage;
                     _chatData.Add(new Message
                     {
                         Body = CommonMethods.TextEdit(dataChat.MessageArray[number].Body),
@@ -201,7 +201,7 @@ namespace CyleFen
                 }
                 else
                 {
-                    typeOfMessage = dataChat.MessageArray[number].View == "1" ? "out1" : "out0";
+                    typeOfMessage = dataChat.MessageArray[number].View == "1" ? CustomTypeOfMessage.OutViewMessage : CustomTypeOfMessage.OutNotViewMessage;
                     _chatData.Add(new Message
                     {
                         Body = CommonMethods.TextEdit(dataChat.MessageArray[number].Body),
@@ -287,7 +287,7 @@ namespace CyleFen
                     Login = SavingData.Login,
                     Password = SavingData.Password
                 },
-                Method = "sendmessage",
+                Method = NameServerMethod.SendMessage,
                 Parameters = new SendMessageParameters
                 {
                     user = _idTeacher,
@@ -387,7 +387,7 @@ namespace CyleFen
                     Login = SavingData.Login,
                     Password = SavingData.Password
                 },
-                Method = "messages",
+                Method = NameServerMethod.Message,
                 Parameters = new ChatParameters
                 {
                     user = _idTeacher,

@@ -152,7 +152,7 @@ namespace CyleFen
         // ССЫЛКИ НА САЙТЫ И СОЦИАЛКИ
         public async void OpenSite(object sender, EventArgs e)
         {
-            await Launcher.OpenAsync(new Uri("https://university.example/"));
+            await Launcher.OpenAsync(new Uri(Url.OfficialSite));
         }
 
         public async void OpenVk(object sender, EventArgs e)
@@ -186,7 +186,7 @@ namespace CyleFen
                 Application.Current.MainPage = new NavigationPage(
                 new CyleFen.Service.Register())
                 {
-                    BarBackgroundColor = Color.FromHex("269e29") // устанавливаем цвет фона для панели навигации с помощью объекта Color
+                    BarBackgroundColor = Color.FromHex(AppSettings.DefaultBarBackgroundColor) // устанавливаем цвет фона для панели навигации с помощью объекта Color
                 };
 
                 // The stored values are only removed when a "login" key exists; without it, none

@@ -88,7 +88,7 @@ namespace CyleFen
                     Login = Login,
                     Password = Password
                 },
-                Method = "teachers"
+                Method = Constants.NameServerMethod.Teachers
 
             }, Constants.Url.RequestUrl);
         }

@@ -97,7 +97,7 @@ namespace CyleFen.Service
         {
             return await OperationWithServer.SendRequest(new BaseAuthorizationResponseDto()
             {
-                Method = "init",
+                Method = NameServerMethod.Init,
                 AuthorizationData = new CyleFen.Models.Dto.Response.AuthorizationData
                 {
                     Login = Entry_Login.Text,
