@@ -80,7 +80,7 @@ namespace CyleFen
             if (dataMySchedule == null || dataMySchedule.data.Length == 0)
             {
                 NoData.IsVisible = true; 
-                OVER.ItemsSource = null;
+                List_Schedule.ItemsSource = null;
                 return;
             }
             
@@ -90,7 +90,7 @@ namespace CyleFen
                 .GroupBy(p => p.date)
                 .Select(g => new Grouping<string, ScheduleInfo>(g.Key, g)));
 
-            OVER.ItemsSource = sortedScheduleGroup;
+            List_Schedule.ItemsSource = sortedScheduleGroup;
 
             NoData.IsVisible = false;
         }

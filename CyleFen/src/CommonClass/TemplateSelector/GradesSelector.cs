@@ -28,14 +28,12 @@ namespace CyleFen.CommonClass.TemplateSelector
             // Throws if the item is not DisciplineData.
             if (!((DisciplineData)item).IsDuty)
             {
-                // Returns IsDutyDataTemplate when IsDuty is false, the opposite of the template
-                // names.
-                return IsDutyDataTemplate;
+                return NotDutyDataTemplate;
             }
             else
             {
 
-                return NotDutyDataTemplate;
+                return IsDutyDataTemplate;
             }
         }
     }
